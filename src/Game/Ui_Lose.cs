@@ -113,9 +113,9 @@ namespace Game
             for(int a = _objLoseList.Length - 1; a > -1; a--)
             {
                 float delay = 0.1f * a;
-                // Reverses the order, so candle 0 scales away first and candle 6 last, 0.6 s after
-                // it.
-                int id = _objLoseList.Length - 1 - a;
+                // Candle a scales away after 0.1 * a s, so candle 0 goes first and candle 6 last,
+                // 0.6 s after it.
+                int id = a;
                 CommonCode.Ex.delayCall(delay, ()=>
                 {
                     // Guards against candles destroyed in OnDestroy before the delay ends.
