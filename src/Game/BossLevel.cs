@@ -5,6 +5,8 @@ namespace Game
     /// <summary>A NormalLevel whose spin turns its direction every 2 s.</summary>
     public class BossLevel : NormalLevel
     {
-        protected override float rSpeed { get { return Mathf.Repeat(Time.time, 4) < 2 ? base.rSpeed : -base.rSpeed; } }
+        float _startTime = Time.time;
+
+        protected override float rSpeed { get { return Mathf.Repeat(Time.time - _startTime, 4) < 2 ? base.rSpeed : -base.rSpeed; } }
     }
 }
