@@ -50,7 +50,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)_comps[0];
-        public GameObject gameObject => this;
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && !_isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -135,7 +134,6 @@ namespace UnityEngine
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Engine._coroutines.Remove(routine);
     }
 
     [AttributeUsage(AttributeTargets.Field)]
