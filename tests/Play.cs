@@ -14,7 +14,7 @@ public abstract class Play
     protected Play()
     {
         Engine.reset();
-        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "cake-candles-tests", "prefs.json");
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "cake-game-tests", "prefs.json");
         PlayerPrefs.DeleteAll();
         UnityAndroid._rtAdInterLock = UnityAndroid._rtAdContinueCd = UnityAndroid._rtAdContinueNum = 0;
     }

@@ -91,7 +91,7 @@ namespace UnityEngine
     /// <summary>Saved values in one JSON file outside the project (set path to use another).</summary>
     public static class PlayerPrefs
     {
-        static string _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cake-candles", "prefs.json");
+        static string _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cake-game", "prefs.json");
         static Dictionary<string, string> _data;
 
         public static string path

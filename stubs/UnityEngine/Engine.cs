@@ -163,24 +163,17 @@ namespace UnityEngine
 
         static void destroyNow(Object obj)
         {
-            if (obj == null) return;
-            var go = obj as GameObject ?? ((Component)obj).gameObject;
-            var all = obj is GameObject || obj is Transform
-                ? subtree(go).ToArray() : new[] { ((Component)obj).gameObject };
+            var go = (GameObject)obj;
+            if (go == null) return;
+            var all = subtree(go).ToArray();
             foreach (var g in all)
             {
                 bool active = g.activeInHierarchy;
-                foreach (var mb in g.GetComponents<MonoBehaviour>().Where(c => c._awoken && (obj is GameObject || c == obj)))
+                foreach (var mb in g.GetComponents<MonoBehaviour>().Where(c => c._awoken))
                 {
                     if (active && mb.enabled) mb.send("OnDisable");
                     mb.send("OnDestroy");
                 }
-            }
-            if (!(obj is GameObject || obj is Transform))
-            {
-                obj._dead = true;
-                go._comps.Remove((Component)obj);
-                return;
             }
             go.transform._parent?._children.Remove(go.transform);
             foreach (var g in all)

@@ -18,9 +18,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
-        public override bool Equals(object o) => o is Object other ? this == other : o == null && _dead;
-        public override int GetHashCode() => base.GetHashCode();
 
         public static T Instantiate<T>(T original) where T : Object => Engine.clone(original, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.clone(original, parent, null);
@@ -105,7 +102,6 @@ namespace UnityEngine
         public Transform transform => _go.transform;
         public override string name { get => _go.name; set => _go.name = value; }
         public T GetComponent<T>() => _go.GetComponent<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
