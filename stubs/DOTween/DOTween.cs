@@ -18,7 +18,7 @@ namespace DG.Tweening
     public class Tweener
     {
         internal object _target;
-        internal Func<Action<float>> _begin;
+        Func<Action<float>> _begin;
         Action<float> _apply;
         float _duration, _delay, _elapsed;
         bool _started, _killed;
