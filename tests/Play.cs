@@ -29,7 +29,11 @@ public abstract class Play
     protected static void click(string name) => Assert.True(Program.click(name), name + " is not shown");
     protected static GameObject find(string name) => Program.find(name);
     protected static string hud(string part) => find("Ui_Misc").transform.Find(part + "/label").GetComponent<Text>().text;
-    protected static int shown(string frame) => Enumerable.Range(0, find(frame).transform.childCount).Count(i => find(frame).transform.GetChild(i).gameObject.activeSelf);
+    protected static int shown(string frame)
+    {
+        var t = find(frame).transform;
+        return Enumerable.Range(0, t.childCount).Count(i => t.GetChild(i).gameObject.activeSelf);
+    }
     protected static AudioSource bgm => CommonCode.Glb.Obj.transform.Find("SndMgr/bgm").GetComponent<AudioSource>();
 
     /// <summary>Taps 0.5 s apart (45 degrees of spin or more), then waits for the stage's end.</summary>
