@@ -129,6 +129,9 @@ public class JobTests : Play
         loseAtStageTwo();
         Assert.NotNull(find("Ui_Lose"));
         Assert.NotNull(find("btnAdContinue"));
+        var points = find("Game_Scene_Lose").transform;
+        for (int a = 0; a < 7; a++)
+            Assert.Contains(Engine.objects, g => g.name == "candle(Clone)" && Vector3.Distance(g.transform.position, points.Find("candle_" + a).position) < 0.01f);
         wait(9);
         Assert.Equal(7, Engine.objects.Count(g => g.name == "candle(Clone)" && !g.transform.Find("flame").gameObject.activeSelf));
         Assert.NotNull(find("btnAdGold"));

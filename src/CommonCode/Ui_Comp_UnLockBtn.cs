@@ -7,8 +7,8 @@ using UnityEngine.EventSystems;
 namespace CommonCode
 {
 	/// <summary>
-	/// Button whose cover sinks toward its frame while pressed; when locked it ignores press,
-	/// release and click alike.
+	/// Button whose cover sinks toward its frame while pressed; when locked it ignores press
+	/// and click, while a release still lifts the cover.
 	/// </summary>
 	public class Ui_Comp_UnLockBtn : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
 	{
@@ -53,13 +53,8 @@ namespace CommonCode
 
 		public void OnPointerUp(PointerEventData eventData)
 		{
-            if (!_isCanClick)
-            {
-                return;
-            }
-
-            // Restores the position saved in Start, so a release after the lock is set leaves the
-            // cover pressed.
+            // Restores the position saved in Start, also when the lock was set while the cover was
+            // held down.
             _coverRect.localPosition = _coverStartPos;
 		}
 

@@ -272,14 +272,14 @@ namespace Game
                     titleRect.localScale = scale;
                     // Scale is driven from 0 to 1 through the title curve and multiplied by 0.015,
                     // so a curve peak of 1 gives a world scale of 0.015 for the canvas title.
-                    DOTween.To( () => { return 0; }, ( val ) =>
+                    DOTween.To( () => { return 0f; }, ( val ) =>
                     {
                         var curScale = 0.015f * titleCurve.Evaluate( val );
                         scale.x = curScale;
                         scale.y = curScale;
                         scale.z = curScale;
                         titleRect.localScale = scale;
-                    }, 1, 0.2f )
+                    }, 1f, 0.2f )
                     .SetEase( Ease.Linear );
 
                     yield return new WaitForSeconds( 0.1f );
@@ -501,12 +501,12 @@ namespace Game
             mainCamTrans.DOMove( winCamPos, 2.5f ).SetEase( Vals.Inst._game._levelEndCamCurve );
             var tween = DOTween.To( () =>
             {
-                return 0;
+                return 0f;
             }, ( val ) =>
             {
                 var curDir = Vector3.Lerp( startDir, winCamDir, val );
                 mainCamTrans.forward = curDir.normalized;
-            }, 1, 1 )
+            }, 1f, 1 )
             .SetEase( Ease.InOutQuad );
             yield return new WaitForSeconds( 0.6f );
 
@@ -646,12 +646,12 @@ namespace Game
             mainCamTrans.DOMove( winCamPos, 2.5f ).SetEase( Vals.Inst._game._levelEndCamCurve );
             DOTween.To( () =>
             {
-                return 0;
+                return 0f;
             }, ( val ) =>
             {
                 var curDir = Vector3.Lerp( startDir, winCamDir, val );
                 mainCamTrans.forward = curDir.normalized;
-            }, 1, 1 )
+            }, 1f, 1 )
             .SetEase( Ease.InOutQuad );
             yield return new WaitForSeconds( 0.6f );
 

@@ -69,8 +69,8 @@ namespace Game
                 Transform posTrans = scene.getScenePos("candle_" + a);
                 GameObject instObj = GameObject.Instantiate(candlePfb, posTrans.position, Quaternion.identity);
                 instObj.transform.localScale = Vector3.one;
-                // Overwrites the spawn position with the point's local position.
-                instObj.transform.position = posTrans.localPosition;
+                // Sets the spawn position to the point's world position.
+                instObj.transform.position = posTrans.position;
                 instObj.transform.localEulerAngles = new Vector3(0, UnityEngine.Random.Range(0f, 360f), 0);	
                 _objLoseList[a] = instObj.GetComponent<Game_CandleSample>();
             }
