@@ -448,9 +448,7 @@ namespace Game
             else
             {                
                 // level lock
-                var backLevelIndex = Game_SaveLoad.sStayLevelIndex;
-                backLevelIndex = Vals.Inst.getLevelStartIndex( backLevelIndex );
-                Game_SaveLoad.sStayLevelIndex = backLevelIndex;
+                Game_SaveLoad.sStayLevelIndex = Vals.Inst.getLevelStartIndex( Game_SaveLoad.sStayLevelIndex );
                 _curLevel = null;
 
                 Ui_GlbMask.flashScreen( Color.white, 0.5f, 0.5f, () =>
@@ -459,7 +457,7 @@ namespace Game
                     battleScene.enterCam( 1, null, null );
 
                     loadObjsAndScene();
-                    var uiTitleObj = Glb.glbInst( Vals.Inst._ui._uiTitle.loaded );
+                    Glb.glbInst( Vals.Inst._ui._uiTitle.loaded );
                 }, null );
             }
         }
@@ -499,7 +497,7 @@ namespace Game
             Game_CamFx.Inst.show( eCamFxType.spd_line, true );
             var startDir = mainCamTrans.forward;
             mainCamTrans.DOMove( winCamPos, 2.5f ).SetEase( Vals.Inst._game._levelEndCamCurve );
-            var tween = DOTween.To( () =>
+            DOTween.To( () =>
             {
                 return 0f;
             }, ( val ) =>
@@ -678,7 +676,6 @@ namespace Game
             Glb.glbInst( Vals.Inst._ui._uiWin_Final.loaded );
                         
             // wait for get!!!
-            var resCherryTrans = cherryTrans;
 
             while( _stayGetAward )
             {
@@ -693,11 +690,11 @@ namespace Game
             var resGold = curGold + levelAwardCfg._award;
             Vector3 targetPos = Ui_Misc.Inst.rGoldPos;
             var goldTween = Ui_Misc.Inst.rGoldTrans.GetComponent<CommonCode.Tween>();
-            var childCount = resCherryTrans.childCount;
+            var childCount = cherryTrans.childCount;
             for( var i = 0; i < childCount; i++ )
             {
                 var orderI = i;
-                var child = resCherryTrans.GetChild( i );
+                var child = cherryTrans.GetChild( i );
                 var startPos = child.position;
                 var disVec = targetPos - startPos;
                 var midPos = startPos + ( disVec * 0.4f ).rotateZ( UnityEngine.Random.Range( -60f, 60f ) );
@@ -738,7 +735,7 @@ namespace Game
                 var scene = Glb.glbInst( Vals.Inst._sceneBattle.loaded ).GetComponent<Game_Scene>();
                 scene.enterCam( 1, null, null );
                 loadObjsAndScene();
-                var uiTitleObj = Glb.glbInst( Vals.Inst._ui._uiTitle.loaded );
+                Glb.glbInst( Vals.Inst._ui._uiTitle.loaded );
 
             }, null );
         }

@@ -31,7 +31,7 @@ namespace Game
         
         ResourceRequest req = Resources.LoadAsync<Preload>("Preload");
         yield return req;
-        Preload instance = GameObject.Instantiate(req.asset as Preload) as Preload;
+        Preload instance = GameObject.Instantiate(req.asset as Preload);
         GameObject.DontDestroyOnLoad(instance.gameObject);
 
         // The flag is set before coLoad runs, so a call made during loading will not create a

@@ -87,8 +87,7 @@ namespace Game
                 {
                     return 1f;
                 },(val)=>{
-                    float curr = val;
-                    _objLoseList[id].setBright(curr);
+                    _objLoseList[id].setBright(val);
                 }, 0f, 1f);
 
                 if (_showBtnOnTimeLeft == a)
