@@ -299,7 +299,7 @@ namespace Game
 
                     // This checks whether the stage after the one just won closes the level; its
                     // type picks the boss hint or the reward hint.
-                    var isBossLevel = Vals.Inst.isEndLevel( Game_SaveLoad.sStayLevelIndex + 1 );
+                    var isNextLevelEnd = Vals.Inst.isEndLevel( Game_SaveLoad.sStayLevelIndex + 1 );
                     var nextLevelData = Vals.Inst.getLevelData( Game_SaveLoad.sStayLevelIndex + 1 );
 
                     var cakeTrans = _curLevelObj.transform;
@@ -332,7 +332,7 @@ namespace Game
                         mainCamTrans.transTo( startPos, 0.5f, null, Ease.InQuad );
                     } );
 
-                    if( isBossLevel )
+                    if( isNextLevelEnd )
                     {
                         if( nextLevelData._levelType == eLevel_Type.BossLevel )
                         {
@@ -661,14 +661,14 @@ namespace Game
             Game_Env.Inst.changeLight( "award", 0.6f );
 
             // final award
-            var levelAwardRoot = Ui_Misc.Inst.rFinalAwardRoot;
-            levelAwardRoot.gameObject.to( true );
-            levelAwardRoot.localPosition = new Vector3( 0, 0, 15000 );
+            var finalAwardRoot = Ui_Misc.Inst.rFinalAwardRoot;
+            finalAwardRoot.gameObject.to( true );
+            finalAwardRoot.localPosition = new Vector3( 0, 0, 15000 );
             Vector3 endPos = Vector3.zero;
-            levelAwardRoot.DOLocalMove( endPos, 0.9f ).SetEase( Vals.Inst._game._levelAwardMoveCurve );
-            var levelAwardCfg = Vals.Inst._finalAward;
-            var cherryObj = UnityEngine.Object.Instantiate<GameObject>( levelAwardCfg._cherryPile.loaded, levelAwardRoot );
-            cherryObj.name = levelAwardCfg._cherryPile.rResName;
+            finalAwardRoot.DOLocalMove( endPos, 0.9f ).SetEase( Vals.Inst._game._levelAwardMoveCurve );
+            var finalAward = Vals.Inst._finalAward;
+            var cherryObj = UnityEngine.Object.Instantiate<GameObject>( finalAward._cherryPile.loaded, finalAwardRoot );
+            cherryObj.name = finalAward._cherryPile.rResName;
             var cherryTrans = cherryObj.transform;
             cherryTrans.localPosition = Vector3.zero;
             yield return new WaitForSeconds( 0.9f );
@@ -684,10 +684,10 @@ namespace Game
             
             Game_CamFx.Inst.show( eCamFxType.award_explode, false );
 
-            // tween resAward._cherryPile to money    
+            // tween finalAward._cherryPile to money    
             // 逐週加錢
             var curGold = Game_SaveLoad.sGold;
-            var resGold = curGold + levelAwardCfg._award;
+            var resGold = curGold + finalAward._award;
             Vector3 targetPos = Ui_Misc.Inst.rGoldPos;
             var goldTween = Ui_Misc.Inst.rGoldTrans.GetComponent<CommonCode.Tween>();
             var childCount = cherryTrans.childCount;
@@ -731,7 +731,7 @@ namespace Game
                 Game_SaveLoad.sGold = resGold;
                 Ui_Misc.Inst.setLevelShowLock( false );
                 Ui_Misc.Inst.refresh();
-                levelAwardRoot.gameObject.to( false );
+                finalAwardRoot.gameObject.to( false );
                 var scene = Glb.glbInst( Vals.Inst._sceneBattle.loaded ).GetComponent<Game_Scene>();
                 scene.enterCam( 1, null, null );
                 loadObjsAndScene();

@@ -23,7 +23,7 @@ namespace Game
         GameObject _btnRestart;
         [Header("------")]
 
-        // restart should be shown.
+        // The candle index at which restart should be shown.
         [SerializeField]
         int _showBtnOnTimeLeft = 5;
 
@@ -64,7 +64,7 @@ namespace Game
             string candleId = Game_SaveLoad.sSelectCandle;
             GameObject candlePfb = Resources.Load("prefab/objs/" + candleId) as GameObject;
             
-            for(int a = 0; a < 7; a++)
+            for(int a = 0; a < _objLoseList.Length; a++)
             {
                 Transform posTrans = scene.getScenePos("candle_" + a);
                 GameObject instObj = GameObject.Instantiate(candlePfb, posTrans.position, Quaternion.identity);
