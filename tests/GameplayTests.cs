@@ -5,7 +5,7 @@ using Game;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : Play
+public class GameplayTests : Play
 {
     [Fact]
     public void startShowsTheTitleOverTheBattleSceneAndTheCakesWithTheirBlocks()
