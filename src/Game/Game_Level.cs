@@ -676,7 +676,6 @@ namespace Game
             Glb.glbInst( Vals.Inst._ui._uiWin_Final.loaded );
                         
             // wait for get!!!
-
             while( _stayGetAward )
             {
                 yield return null;
